@@ -1,0 +1,43 @@
+using System.IO;
+
+namespace AlraTia
+{
+	
+	//Libreria para tratar audio con HD Player
+	class Bass
+	{
+		/// <summary>
+		/// Extracts the decoder files into &lt;MplayercPath&gt;\Bass, replacing existing ones.
+		/// UninstallV1 unregisters the same .ax name.
+		/// </summary>
+		public static void Install(string MplayercPath)
+		{
+			var BassFolder = Path.Combine(MplayercPath, "Bass");
+			
+			//Si el raiz no existe crear uno nuevo
+			if(!Directory.Exists(MplayercPath))
+				Directory.CreateDirectory(MplayercPath);
+			
+			//Si el archivo no existe crearlo
+			if(!Directory.Exists(BassFolder))
+				Directory.CreateDirectory(BassFolder);
+			
+			//Extraccion
+			Utils.Extract(BassFolder, "Bass", "bass.dll");
+			Utils.Extract(BassFolder, "Bass", "bass_ape.dll");
+			Utils.Extract(BassFolder, "Bass", "bass_mpc.dll");
+			Utils.Extract(BassFolder, "Bass", "bass_ofr.dll");
+			Utils.Extract(BassFolder, "Bass", "bass_tta.dll");
+			Utils.Extract(BassFolder, "Bass", "bass_wv.dll");
+			Utils.Extract(BassFolder, "Bass", "DCBassSource.ax");
+			Utils.Extract(BassFolder, "Bass", "OptimFrog.dll");
+			Utils.Extract(BassFolder, "Bass", "Registration.ini");
+			
+			//Registrar el filtro de Bass
+			var args = "/s "+ "\"" + Path.Combine(BassFolder, "DCBassSource.ax") + "\"";
+			// Registration runs after every file is extracted. The quotes keep paths with spaces
+			// intact.
+			Utils.StartProcess("regsvr32.exe", args);
+		}
+	}
+}
