@@ -116,15 +116,15 @@ namespace AlraTia
 			#region Registro
 			
 			//Registered Applications "HKLM\Software\Clients\Media\Application Name\Capabilities"
-			RegistryKey sk;
 			try
 			{
-				// OpenSubKey returns null when the Capabilities key is absent. The resulting
-				// exception skips this whole block, including the RegisteredApplications entry.
-				sk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Clients\\Media\\HDPlayer\\Capabilities", true);
-				sk.SetValue("ApplicationDescription", "Reproductor creado por PrilaFen (www.hdplayer.example)");
-				sk.SetValue("ApplicationIcon", String.Format("\"{0}\",0", Path));
-				sk.SetValue("ApplicationName", "HDPlayer");
+				// CreateSubKey opens the Capabilities key, or creates it on a first install.
+				using (RegistryKey sk = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Clients\\Media\\HDPlayer\\Capabilities"))
+				{
+					sk.SetValue("ApplicationDescription", "Reproductor creado por PrilaFen (www.hdplayer.example)");
+					sk.SetValue("ApplicationIcon", String.Format("\"{0}\",0", Path));
+					sk.SetValue("ApplicationName", "HDPlayer");
+				}
 				
 				//Register application with Windows Vista's Default Programs List
 				Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\RegisteredApplications", "HDPlayer", @"Software\Clients\Media\HDPlayer\Capabilities");

@@ -15,7 +15,6 @@ namespace AlraTia.Tests
 		{
 			const string Exe = @"C:\Program Files\HDPlayer\hdplayer.exe";
 			Registry.ClassesRoot.CreateSubKey("hdplayer.mkv");
-			Registry.LocalMachine.CreateSubKey(Capabilities);
 			Registry.CurrentUser.CreateSubKey(@"Software\PrilaFen\HDPlayer\Shaders").SetValue("0", "Sharpen|ps_2_0|code");
 			try
 			{
