@@ -50,7 +50,7 @@ namespace AlraTia
 				var Bass = Path.Combine(AH_V1, "Bass");
 				if (File.Exists(Path.Combine(Bass, "DCBassSource.ax")))
 				{
-					var args = "/s/u " + "\"" + Path.Combine(Bass, "DCBassSource.ax") + "\"";
+					var args = "/s /u " + "\"" + Path.Combine(Bass, "DCBassSource.ax") + "\"";
 					Utils.StartProcess("regsvr32.exe", args);
 				}
 				
