@@ -60,9 +60,9 @@ namespace AlraTia
 			
 			try
 			{
-				var GabestRegkey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Gabest", true);
-				if (GabestRegkey != null)
-					GabestRegkey.DeleteSubKeyTree("Media Player Classic - PrilaFen");
+				using (var GabestRegkey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Gabest", true))
+					if (GabestRegkey != null)
+						GabestRegkey.DeleteSubKeyTree("Media Player Classic - PrilaFen");
 			}
 			catch {}	
 		}
@@ -103,6 +103,7 @@ namespace AlraTia
 					RegistryPrilaFen.DeleteSubKeyTree("HDPlayer");
 				}
 				catch	{}
+				RegistryPrilaFen.Close();
 			}
 			
 			//Iniciar proceso

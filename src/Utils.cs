@@ -53,6 +53,7 @@ namespace AlraTia
 			
 			var r = Application.GetResourceStream(new Uri(String.Format("pack://application:,,,/AlraTia;component/Res/{0}", Name)));
 			
+			using (r.Stream)
 			using (MemoryStream ms = new System.IO.MemoryStream())
 			{
 				//Cuantiquiera que sea el formato la libreria no soporta asegurarse de su carga
@@ -85,6 +86,7 @@ namespace AlraTia
 			
 			var r = Application.GetResourceStream(new Uri(String.Format("pack://application:,,,/AlraTia;component/Res/{0}/{1}", ResPath, Name)));
 			
+			using (r.Stream)
 			using (MemoryStream ms = new System.IO.MemoryStream())
 			{
 				//Cuantiquiera que sea el formato la libreria no soporta asegurarse de su carga
@@ -233,11 +235,13 @@ namespace AlraTia
 		/// </summary>
 		public static void StartProcess(string Path, string Args)
 		{
-			var p = new Process();
-			p.StartInfo = new ProcessStartInfo(Path, Args);
-			p.Start();
-			//Esperar la finalizacion de este proceso para continuar el resto
-			p.WaitForExit();
+			using (var p = new Process())
+			{
+				p.StartInfo = new ProcessStartInfo(Path, Args);
+				p.Start();
+				//Esperar la finalizacion de este proceso para continuar el resto
+				p.WaitForExit();
+			}
 		}
 		
 		public static bool FontInstalled(string Name)
@@ -269,6 +273,7 @@ namespace AlraTia
 			{
 				var key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Video", false);
 				var GUID = key.GetSubKeyNames();
+				key.Close();
 				
 				for(int i = 0; i < GUID.Length; i++)
 				{
