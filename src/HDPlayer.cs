@@ -19,11 +19,11 @@ namespace AlraTia
 		/// </summary>
 		static void UninstallV1()
 		{
-			var AH_V1 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "MPC-HD");
+			var V1Folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "MPC-HD");
 			
-			if (Directory.Exists(AH_V1))
+			if (Directory.Exists(V1Folder))
 			{
-				var hdplayerExe = Path.Combine(AH_V1, "mpc-hd.exe");
+				var hdplayerExe = Path.Combine(V1Folder, "mpc-hd.exe");
 				
 				// File.Delete ignores a missing file but throws for a missing folder, which skips
 				// the remaining deletes in this block.
@@ -47,15 +47,15 @@ namespace AlraTia
 					Utils.UnPinFromTaskBar(hdplayerExe);
 				}
 				
-				var Bass = Path.Combine(AH_V1, "Bass");
-				if (File.Exists(Path.Combine(Bass, "DCBassSource.ax")))
+				var BassFolder = Path.Combine(V1Folder, "Bass");
+				if (File.Exists(Path.Combine(BassFolder, "DCBassSource.ax")))
 				{
-					var args = "/s /u " + "\"" + Path.Combine(Bass, "DCBassSource.ax") + "\"";
+					var args = "/s /u " + "\"" + Path.Combine(BassFolder, "DCBassSource.ax") + "\"";
 					Utils.StartProcess("regsvr32.exe", args);
 				}
 				
 				// This delete is not inside a try, so a locked file throws out of Install.
-				Directory.Delete(AH_V1, true);
+				Directory.Delete(V1Folder, true);
 			}
 			
 			try
