@@ -86,10 +86,10 @@ namespace AlraTia
 			Utils.Extract(Folder, "hdplayer.exe");
 			
 			//Proceso de extraccion sin mensajes
-			string IgnoreAssociation = IsDefaultAudio && IsDefaultVideo != false  ? "/regall" : //Todo
-				                       IsDefaultVideo == true ? "/regvid" : //Video
-				                       IsDefaultAudio == true ? "/regaud" : //Audio
-				                       "/close"; //Ninguno
+			string AssociationArgs = IsDefaultAudio && IsDefaultVideo ? "/regall" : //Todo
+				                     IsDefaultVideo ? "/regvid" : //Video
+				                     IsDefaultAudio ? "/regaud" : //Audio
+				                     "/close"; //Ninguno
 			
 			//Eliminar toda la configuración actual del reproductor
 			RegistryKey RegistryPrilaFen = Registry.CurrentUser.OpenSubKey("Software\\PrilaFen", true);
@@ -107,7 +107,7 @@ namespace AlraTia
 			}
 			
 			//Iniciar proceso
-			Utils.StartProcess(hdplayerExe, IgnoreAssociation);
+			Utils.StartProcess(hdplayerExe, AssociationArgs);
 			
 			//Actualizar Registro
 			UpdateRegistry(hdplayerExe, IsDefaultVideo, IsDefaultAudio, PS3, Bass);
