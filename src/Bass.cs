@@ -7,16 +7,16 @@ namespace AlraTia
 	class Bass
 	{
 		/// <summary>
-		/// Extracts the decoder files into &lt;MplayercPath&gt;\Bass, replacing existing ones.
+		/// Extracts the decoder files into &lt;Folder&gt;\Bass, replacing existing ones.
 		/// UninstallV1 unregisters the same .ax name.
 		/// </summary>
-		public static void Install(string MplayercPath)
+		public static void Install(string Folder)
 		{
-			var BassFolder = Path.Combine(MplayercPath, "Bass");
+			var BassFolder = Path.Combine(Folder, "Bass");
 			
 			//Si el raiz no existe crear uno nuevo
-			if(!Directory.Exists(MplayercPath))
-				Directory.CreateDirectory(MplayercPath);
+			if(!Directory.Exists(Folder))
+				Directory.CreateDirectory(Folder);
 			
 			//Si el archivo no existe crearlo
 			if(!Directory.Exists(BassFolder))

@@ -116,11 +116,11 @@ namespace AlraTia
 		/// <summary>
 		/// All settings below share one try, so the first failure skips the rest.
 		/// </summary>
-		public static void UpdateRegistry(string MplayercPath, bool IsDefaultVideo, bool IsDefaultAudio, bool PS3, bool Bass)
+		public static void UpdateRegistry(string hdplayerExe, bool IsDefaultVideo, bool IsDefaultAudio, bool PS3, bool Bass)
 		{
 			//Asociar extensiones si se selecciono la opción
 			if (IsDefaultVideo || IsDefaultAudio)
-				Utils.AssociateExtensions(MplayercPath, IsDefaultVideo, IsDefaultAudio);
+				Utils.AssociateExtensions(hdplayerExe, IsDefaultVideo, IsDefaultAudio);
 			
 			try
 			{
