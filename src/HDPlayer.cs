@@ -60,7 +60,7 @@ namespace AlraTia
 			
 			try
 			{
-				using (var GabestRegkey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Gabest", true))
+				using (var GabestRegkey = Registry.CurrentUser.OpenSubKey(@"Software\Gabest", true))
 					if (GabestRegkey != null)
 						GabestRegkey.DeleteSubKeyTree("Media Player Classic - PrilaFen");
 			}

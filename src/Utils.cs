@@ -23,8 +23,7 @@ namespace AlraTia
 		/// </summary>
 		public static void RunAsAdmin(string FileName, string Args)
 		{
-			var currentWP = new System.Security.Principal.WindowsPrincipal(System.Security.Principal.WindowsIdentity.GetCurrent());
-			var runasadmin = new System.Diagnostics.ProcessStartInfo();
+			var runasadmin = new ProcessStartInfo();
 			
 			runasadmin.Verb = "runas";
 			runasadmin.FileName = FileName;
@@ -54,13 +53,13 @@ namespace AlraTia
 			var r = Application.GetResourceStream(new Uri(String.Format("pack://application:,,,/AlraTia;component/Res/{0}", Name)));
 			
 			using (r.Stream)
-			using (MemoryStream ms = new System.IO.MemoryStream())
+			using (MemoryStream ms = new MemoryStream())
 			{
 				//Cuantiquiera que sea el formato la libreria no soporta asegurarse de su carga
 				int read;
 				byte[] buffer = new byte[8192];
 				// Reads in 8192-byte chunks until Read returns 0.
-				while((read = r.Stream.Read(buffer, 0, 8192)) > 0)
+				while((read = r.Stream.Read(buffer, 0, buffer.Length)) > 0)
 				{
 					ms.Write(buffer, 0, read);
 				}
@@ -87,12 +86,12 @@ namespace AlraTia
 			var r = Application.GetResourceStream(new Uri(String.Format("pack://application:,,,/AlraTia;component/Res/{0}/{1}", ResPath, Name)));
 			
 			using (r.Stream)
-			using (MemoryStream ms = new System.IO.MemoryStream())
+			using (MemoryStream ms = new MemoryStream())
 			{
 				//Cuantiquiera que sea el formato la libreria no soporta asegurarse de su carga
 				int read;
 				byte[] buffer = new byte[8192];
-				while((read = r.Stream.Read(buffer, 0, 8192)) > 0)
+				while((read = r.Stream.Read(buffer, 0, buffer.Length)) > 0)
 				{
 					ms.Write(buffer, 0, read);
 				}
